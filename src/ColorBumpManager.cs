@@ -1,4 +1,3 @@
-using Managers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,9 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static UtilityExtensions;
-using NaughtyAttributes;
 using DG.Tweening;
-using ColorBumpExtensions;
 using TMPro;
 using GameEventSystem;
 using PluginsIntegration;

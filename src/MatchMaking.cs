@@ -3,7 +3,6 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UpgradeSystem;
 using Random = UnityEngine.Random;
 
 public class MatchMaking : MonoBehaviour

@@ -199,10 +199,10 @@ public static class UtilityExtensions
         /// Rises from 0 at f=0 to 1 at f=0.5 and falls back to 0 at f=1. Higher power sharpens the
         /// peak.
         /// </summary>
-        public static Func<float,float> NormalizedTimeToBounce(float power) => f=> Mathf.Pow(2f * (0.5f - Mathf.Abs(f-0.5f)),power);
+        public static Func<float,float> NormalizedTimeToBounce(this float power) => f=> Mathf.Pow(2f * (0.5f - Mathf.Abs(f-0.5f)),power);
 		#endregion
       
-        public static float PowKeepSign(float f, float f1)
+        public static float PowKeepSign(this float f, float f1)
         {
 		    // Pow of a negative base with a fractional exponent is NaN, so raise the magnitude and
 		    // restore the sign: (-8, 1/3) gives -2.
