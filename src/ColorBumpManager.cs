@@ -303,8 +303,8 @@ public class ColorBumpManager : AdvancedMB {
         var sorted = gameColors.OrderByDescending(x=>x.Score).ToList();
         // A zero total becomes 1 so the bar fill below never divides by zero.
         var allScore = gameColors.Sum(x=>x.Score)._F(x => x == 0 ? 1 : x);
-        var maxScore = gameColors.First().Score;
-        var minScore = gameColors.Last().Score;
+        var maxScore = sorted.First().Score;
+        var minScore = sorted.Last().Score;
 
         // The leader is null whenever the top score is shared, so a tie keeps the arena in its
         // current colour.

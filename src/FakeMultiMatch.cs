@@ -19,7 +19,7 @@ public class FakeMultiMatch
 
         players = new Player[] {localPlayer}
             .Concat(NameGenerator.Names().Select(x => new Player(x)))
-            .Take(playerCount - 1)
+            .Take(playerCount)
             .Apply(p => p.onDieCallback = () =>
             {
                 // A second death callback for the same player is ignored.
