@@ -71,6 +71,8 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
+            // A RectTransform takes the place of a new object's Transform.
+            if (c is Transform && components.Count > 1) components.RemoveAt(0);
             if (activeInHierarchy) Engine.AwakeOne(c);
             return c;
         }

@@ -47,7 +47,6 @@ namespace UnityEngine
         public RigidbodyConstraints constraints;
         public Vector3 velocity, angularVelocity;
         [NonSerialized] Vector3 acceleration, velocityChange, angularAcceleration;
-        [NonSerialized] Vector3? moveTo;
         const float maxAngularVelocity = 7;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -64,14 +63,12 @@ namespace UnityEngine
         /// <summary>Inertia is taken as the mass.</summary>
         public void AddTorque(float x, float y, float z) => angularAcceleration += new Vector3(x, y, z) / mass;
 
-        public void MovePosition(Vector3 position) => moveTo = position;
+        public void MovePosition(Vector3 position) => transform.position = position;
 
         bool Frozen(RigidbodyConstraints c) => (constraints & c) == c;
 
         internal void Integrate(float dt)
         {
-            if (moveTo is Vector3 target) transform.position = target;
-            moveTo = null;
             if (isKinematic)
             {
                 acceleration = velocityChange = angularAcceleration = Vector3.zero;
