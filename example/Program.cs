@@ -30,7 +30,9 @@ public static class Program
         Host.Run(1);
 
         manager.StartMatch();
-        Watch(2);
+        Watch(1.55f);
+        var nextScores = Time.time;
+        Scores(manager, ref nextScores);
 
         Console.WriteLine("drag and hold to boost");
         var down = new Vector2(540, 700);
@@ -38,23 +40,19 @@ public static class Program
         for (var f = 0; f < 90; f++)
         {
             Host.Pointer(down + new Vector2(f, 2 * f));
-            Watch(Time.FrameLength);
+            Host.Frame();
+            Texts();
         }
         Host.Pointer(null);
         Watch(0.5f);
 
         var endScreen = Host.Find<EndScreen>();
-        var nextScores = Time.time;
         Host.Pointer(down);
         var ended = Host.RunUntil(() =>
         {
             Steer(down);
             Texts();
-            if (Time.time >= nextScores)
-            {
-                nextScores = Time.time + 3;
-                Console.WriteLine("scores: " + string.Join(", ", manager.GetComponentsInChildren<ColorPlayer>().Select(p => $"{p.name} {p.color.Score}")));
-            }
+            Scores(manager, ref nextScores);
             return endScreen.gameObject.activeSelf;
         }, Cap);
         Host.Pointer(null);
@@ -67,6 +65,14 @@ public static class Program
         Host.Frame();
         Console.WriteLine(Menu() != null && Menu() != manager ? "menu again" : "no menu");
         return 0;
+    }
+
+    static void Scores(ColorBumpManager manager, ref float next)
+    {
+        if (Time.time < next) return;
+        next = Time.time + 2;
+        Console.WriteLine("scores: " + string.Join(", ", manager.GetComponentsInChildren<ColorPlayer>()
+            .Select(p => $"{p.name} {p.color.Score}{(p.Dead ? " (out)" : "")}")));
     }
 
     static ColorBumpManager Menu() => ColorBumpManager.Instance ? ColorBumpManager.Instance : null;

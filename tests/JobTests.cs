@@ -115,6 +115,7 @@ public class JobTests : GameTest
 
         Assert.True(other.transform.position.x - local.transform.position.x > 0.8f);
         Assert.Same(other, LocalPlayerData.Instance.player.lastCollided);
+        Assert.Same(local, Get<ColorPlayer>(other, "lastBumped"));
         Assert.Contains("haptic: Light impact", Host.Log);
 
         var score = local.color.Score;

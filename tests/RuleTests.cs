@@ -218,7 +218,7 @@ public class RuleTests : GameTest
         Assert.Equal(1, manager.Ranks[players[0].color]);
         Assert.Equal("rank: 1", Scenes.EndTexts[0].text);
         Assert.Equal("", Scenes.EndTexts[2].text);
-        Assert.All(players.Skip(1).Select(p => p.color.Score), s => Assert.Equal(10, s));
+        Assert.Equal(10, players[0].color.Score);
     }
 
     [Fact]

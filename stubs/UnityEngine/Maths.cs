@@ -185,7 +185,6 @@ namespace UnityEngine
         public static bool operator ==(Color p, Color q) => p.Equals(q);
         public static bool operator !=(Color p, Color q) => !p.Equals(q);
         public static Color Lerp(Color p, Color q, float t) => p + (q - p) * Mathf.Clamp01(t);
-        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
 
         public static Color HSVToRGB(float h, float s, float v)
         {
@@ -239,7 +238,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Deg2Rad = (float)(Math.PI / 180), Rad2Deg = (float)(180 / Math.PI);
-        public const float Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
+        public const float NegativeInfinity = float.NegativeInfinity;
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Asin(float f) => (float)Math.Asin(f);

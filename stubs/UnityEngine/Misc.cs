@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public const float FrameLength = 1 / 60f;
+        internal const float FrameLength = 1 / 60f;
         static float scaledTime, scaledDelta;
         internal static float fixedTime;
         internal static bool inFixedStep;

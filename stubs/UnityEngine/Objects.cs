@@ -85,8 +85,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => transform.GetComponent<T>();
-        public Component GetComponent(Type t) => transform.GetComponent(t);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => transform.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
     }
 
@@ -114,7 +112,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type t) => Here(t).FirstOrDefault();
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public T[] GetComponents<T>() => Here(typeof(T)).Cast<T>().ToArray();
         public Component GetComponentInChildren(Type t, bool includeInactive = false) => Below(t, includeInactive).FirstOrDefault();
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Below(typeof(T), includeInactive).Cast<T>().ToArray();
@@ -144,7 +141,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
-        public int childCount => children.Count;
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 lossyScale => parent ? Vector3.Scale(parent.lossyScale, localScale) : localScale;
