@@ -19,6 +19,7 @@ public class JobTests : GameTest
         Assert.NotNull(Host.Find<ColorBumpManager>());
         Assert.Null(Host.Find<FTUEInstall>());
         Assert.True(IronSrcIntegration.instance);
+        Assert.Contains("ads: interstitial requested", Host.Log);
         Host.Find<Reset>().Restart();
         Host.Run(0.2f);
         Assert.NotNull(Host.Find<ColorBumpManager>());
@@ -75,6 +76,8 @@ public class JobTests : GameTest
         Assert.NotNull(players[0].GetComponent<Eighto>());
         Assert.All(players.Skip(1), p => Assert.NotNull(p.GetComponent<Aio>()));
         Assert.Same(players[0].transform, Host.Find<CameraFollow>().target);
+        Host.Frame();
+        Assert.Equal(players[0].transform.position, Host.Find<CameraFollow>().transform.position);
         Assert.Equal(1, Sent("event: match_start"));
         Assert.Equal(1, Sent("event: FTUE Game Started"));
         Assert.Equal(matches + 1, SessionTracker.matchCount);
@@ -126,6 +129,8 @@ public class JobTests : GameTest
         Host.Frame();
         Assert.Equal($"{local.color.Score}\n{local.name}", local.GetComponentInChildren<TMPro.TMP_Text>().text);
         Assert.True(local.transform.localScale.x > 0.7f);
+        Host.Run(1);
+        Assert.True(Camera.main.transform.localPosition.z < -6.2f);
     }
 
     [Fact]
