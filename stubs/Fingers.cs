@@ -56,8 +56,16 @@ namespace DigitalRubyShared
         static FingersScript instance;
         readonly List<GestureRecognizer> gestures = new List<GestureRecognizer>();
 
-        public static FingersScript Instance =>
-            instance ? instance : instance = new GameObject("FingersScript")._Keep().AddComponent<FingersScript>();
+        public static FingersScript Instance
+        {
+            get
+            {
+                if (instance) return instance;
+                var go = new GameObject("FingersScript");
+                DontDestroyOnLoad(go);
+                return instance = go.AddComponent<FingersScript>();
+            }
+        }
 
         public void AddGesture(GestureRecognizer gesture) => gestures.Add(gesture);
         public void RemoveGesture(GestureRecognizer gesture) => gestures.Remove(gesture);
@@ -66,15 +74,6 @@ namespace DigitalRubyShared
         {
             if (instance)
                 foreach (var g in instance.gestures.ToArray()) g.Feed(Input.GetMouseButton(0), Input.mousePosition);
-        }
-    }
-
-    static class KeepExtension
-    {
-        internal static GameObject _Keep(this GameObject go)
-        {
-            UnityEngine.Object.DontDestroyOnLoad(go);
-            return go;
         }
     }
 }

@@ -22,7 +22,7 @@ public abstract class GameTest : IDisposable
         Host.Log.Clear();
         Host.SaveFolder = saveFolder;
         UnityEngine.Random.InitState(7);
-        typeof(LocalPlayerData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ForgetPlayer();
         Set(Get<SaveSystem>(typeof(CustomAnalytics), "saveSystem"), "_dict", null);
         if (registered) return;
         Scenes.Register();
@@ -33,6 +33,10 @@ public abstract class GameTest : IDisposable
     {
         if (Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
     }
+
+    /// <summary>As at a new launch: LocalPlayerData is read from its file again.</summary>
+    protected static void ForgetPlayer() =>
+        typeof(LocalPlayerData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     protected static T Get<T>(object target, string field)
     {

@@ -51,7 +51,7 @@ public class JobTests : GameTest
         var customization = Host.Find<Customization>();
         customization.ClearField();
         customization.SetName("Zed");
-        typeof(LocalPlayerData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        ForgetPlayer();
         Menu();
         Host.Frame();
 
