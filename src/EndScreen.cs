@@ -52,7 +52,7 @@ public class EndScreen : MonoBehaviour
             return;
         }
         
-        // The handlers are static, and both end in loading scene 1.
+        // The handlers are static, and both end in AdComplete, which removes them and loads scene 1.
         IronSourceEvents.onInterstitialAdShowFailedEvent += InterstitialFailed;
         IronSourceEvents.onInterstitialAdClosedEvent += InterstitialShown;
         
@@ -81,6 +81,8 @@ public class EndScreen : MonoBehaviour
 
     private static void AdComplete()
     {
+        IronSourceEvents.onInterstitialAdShowFailedEvent -= InterstitialFailed;
+        IronSourceEvents.onInterstitialAdClosedEvent -= InterstitialShown;
         SceneManager.LoadScene(1);
     }
 }

@@ -198,6 +198,8 @@ public class RuleTests : GameTest
 
         Assert.Equal(1, Sent("ads: interstitial OnGameOver asked for"));
         Assert.NotSame(manager, Host.Find<ColorBumpManager>());
+        Assert.Null(Get<Action>(typeof(IronSourceEvents), "onInterstitialAdClosedEvent"));
+        Assert.Null(Get<Action<IronSourceError>>(typeof(IronSourceEvents), "onInterstitialAdShowFailedEvent"));
     }
 
     [Fact]
