@@ -75,7 +75,7 @@ public class ColorPlayer : AdvancedMB
     
     /// <summary>
     /// Blob listens to bigScore on the shared colour, so every score bump of that colour pulses
-    /// this ball.
+    /// this ball until it dies.
     /// </summary>
     public void Init(ColorBumpColor colorBumpColor, string name)
     {
@@ -183,6 +183,7 @@ public class ColorPlayer : AdvancedMB
     {
         if (Dead) return;
         Dead = true;
+        color.bigScore -= Blob;
         OnDie?.Invoke();
         transform.DOScale(0, 0.2f);
         target.isKinematic = true;
@@ -198,10 +199,10 @@ public class ColorPlayer : AdvancedMB
 			});
 		});
         
-        if (LocalPlayerData.Instance.player.lastCollided == this) LocalPlayerData.Instance.kills++;
+        if (bumpedByPlayer && LocalPlayerData.Instance.player.lastCollided == this) LocalPlayerData.Instance.kills++;
 
-        // Falling without ever being bumped awards no points.
-        if (!lastBumped) return;
+        // Falling without a bump since the last landing awards no points.
+        if (!lastBumped || !bumpedByPlayer) return;
         lastBumped.color.Score += 10;
         lastBumped.color.BigScored();
 

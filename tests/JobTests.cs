@@ -172,6 +172,21 @@ public class JobTests : GameTest
         Assert.Equal(Scenes.PlayerCount, manager.Ranks[victim.color]);
         Assert.Equal(Scenes.PlayerCount - 1, Get<List<PlayerStatusElement>>(manager, "ongoingElements").Count);
         Assert.True(victim.transform.localScale.x < 0.01f);
+
+        var faller = Players(manager)[1];
+        faller.GetComponent<Rigidbody>().isKinematic = false;
+        Object.Destroy(faller.GetComponent<Aio>());
+        Place(faller, local.transform.position + new Vector3(-0.6f, 0, 0));
+        faller.transform.rotation = Quaternion.LookRotation(new Vector3(-1, 0, 0), Vector3.up);
+        Host.Run(0.5f);
+        Place(faller, faller.transform.position + Vector3.up);
+        Host.Run(1);
+        Assert.Same(local, Get<ColorPlayer>(faller, "lastBumped"));
+        Place(faller, new Vector3(0, -1, 0));
+        Host.Frame();
+        Assert.True(faller.Dead);
+        Assert.Equal(score + 10, local.color.Score);
+        Assert.Equal(1, LocalPlayerData.Instance.kills);
     }
 
     [Fact]
