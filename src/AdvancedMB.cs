@@ -51,14 +51,14 @@ public class AdvancedMB : MonoBehaviour
                 SetField(field, fieldType);
             }
             else if (fieldType.GetInterfaces()
-                              .Any(i => i.IsGenericType
+                              .FirstOrDefault(i => i.IsGenericType
                                      && i.GetGenericTypeDefinition() == typeof(IList<>)
-                                     && typeof(Component).IsAssignableFrom(i.GetGenericArguments()[0]))
+                                     && typeof(Component).IsAssignableFrom(i.GetGenericArguments()[0])) is Type list
             )
             {
-                // The element type comes from the field's own generic argument, e.g.
-                // List<Collider> gives Collider.
-                setList.MakeGenericMethod(fieldType.GetGenericArguments()[0]).Invoke(this, new object[] {this, field});
+                // The element type comes from the field's IList<> interface, e.g. List<Collider>
+                // and Collider[] give Collider.
+                setList.MakeGenericMethod(list.GetGenericArguments()[0]).Invoke(this, new object[] {this, field});
             }
         }
     }
@@ -66,8 +66,12 @@ public class AdvancedMB : MonoBehaviour
     [UsedImplicitly]
     void SetListField<T>(Component host, FieldInfo field)
     {
-        // Includes inactive children and the host itself, and replaces any existing list.
-        field.SetValue(this, host.GetComponentsInChildren<T>(true).ToList());
+        // Includes inactive children and the host itself, and replaces any existing list. An array
+        // field gets an array, and a list type of its own a new one of that type.
+        var found = host.GetComponentsInChildren<T>(true);
+        if (field.FieldType.IsArray) field.SetValue(this, found);
+        else if (field.FieldType.IsAssignableFrom(typeof(List<T>))) field.SetValue(this, found.ToList());
+        else field.SetValue(this, ((IList<T>) Activator.CreateInstance(field.FieldType))._A(l => found.IEnumForEach(l.Add)));
     }
 
     /// <summary>

@@ -300,6 +300,13 @@ public class JobTests : GameTest
         Assert.Equal(1, Sent("event: FTUE Install {Time: "));
     }
 
+    class Filled : AdvancedMB
+    {
+        public class Colliders : List<Collider> { }
+        [AutoFill] private Collider[] array;
+        [AutoFill] private Colliders own;
+    }
+
     [Fact]
     public void J15_a_copied_player_is_filled_in_and_real_time_steps_run_while_game_time_stands()
     {
@@ -317,6 +324,10 @@ public class JobTests : GameTest
         Host.Run(1);
         Assert.True(real);
         Assert.False(game);
+
+        var filled = player.gameObject.AddComponent<Filled>();
+        Assert.Equal(player.GetComponentsInChildren<Collider>(true), Get<Collider[]>(filled, "array"));
+        Assert.Equal(Get<Collider[]>(filled, "array"), Get<Filled.Colliders>(filled, "own"));
     }
 }
 
