@@ -344,8 +344,8 @@ public class UtilityCoroutineBuilder
         while (true)
         {
             // The counter is read before it increments. With frames 4 it reports 0, 0.25, 0.5,
-            // 0.75 and completes on the fourth tick, never reaching 1.
-            float currentProgress = frameCounter++ / (float)frames;
+            // 0.75 and completes on the fourth tick, never reaching 1. With frames 0 it reports 0.
+            float currentProgress = frameCounter++ / (float)Mathf.Max(frames, 1);
             float modifierProgress = lerpModifier(currentProgress);
             ongoing?.ForEach(x => x(modifierProgress));
 

@@ -94,14 +94,14 @@ public class RuleTests : GameTest
     public void Coroutines_frame_steps_report_progress_before_counting_and_zero_frames_end_on_the_first_tick()
     {
         var progress = new List<float>();
-        var zeroTicks = 0;
+        var zeroTicks = new List<float>();
         var runner = Runner();
         runner.BuildFrameCR(4).AddOngoing(progress.Add).Run();
-        runner.BuildFrameCR(0).AddOngoing(f => zeroTicks++).Run();
+        runner.BuildFrameCR(0).AddOngoing(zeroTicks.Add).Run();
         Host.Run(0.2f);
 
         Assert.Equal(new[] { 0, 0.25f, 0.5f, 0.75f }, progress);
-        Assert.Equal(1, zeroTicks);
+        Assert.Equal(new[] { 0f }, zeroTicks);
     }
 
     [Fact]
