@@ -25,8 +25,8 @@ public class EndScreen : MonoBehaviour
     private void SendCustomData()
     {
         var player = LocalPlayerData.Instance.player.player;
-        // Winning means the player's colour holds the lead.
-        var won = ColorBumpManager.Instance.leader == player.color;
+        // Winning means the player's colour is the last one standing.
+        var won = ColorBumpManager.Instance.Ranks[player.color] == 1;
 
         GameEventSystem.EventManager.Send(new GameEventSystem.AnalyticsEventBuilder()
                                               .setTypeString("match_complete")

@@ -194,6 +194,8 @@ public class JobTests : GameTest
     {
         var manager = Match();
         var local = Players(manager)[0];
+        local.color.Score = 50;
+        Host.Frame();
         Place(local, new Vector3(0, -1, 0));
         Host.Run(3);
 
@@ -201,7 +203,7 @@ public class JobTests : GameTest
         Assert.Equal("kills: 0", Scenes.EndTexts[1].text);
         Assert.Equal("", Scenes.EndTexts[2].text);
         Assert.Equal($"size: {local.color.Score}", Scenes.EndTexts[3].text);
-        Assert.Contains(Host.Log, l => l.StartsWith("event: match_complete") && l.Contains($"player_rank: {Scenes.PlayerCount}") && l.Contains("deathReason: fall"));
+        Assert.Contains(Host.Log, l => l.StartsWith("event: match_complete {reason: lose") && l.Contains($"player_rank: {Scenes.PlayerCount}") && l.Contains("deathReason: fall"));
         Assert.Equal(1, Sent("event: FTUE Result Plate shown"));
         Assert.Equal(0, Time.timeScale);
         Assert.All(Host.Find<Fireworks>().GetComponentsInChildren<ParticleSystem>(), p => Assert.True(p.isPlaying));
