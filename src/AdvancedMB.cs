@@ -67,10 +67,9 @@ public class AdvancedMB : MonoBehaviour
     void SetListField<T>(Component host, FieldInfo field)
     {
         // Includes inactive children and the host itself, and replaces any existing list. An array
-        // field gets an array, and a list type of its own a new one of that type.
+        // field gets an array, any other list field a new list of its own type.
         var found = host.GetComponentsInChildren<T>(true);
         if (field.FieldType.IsArray) field.SetValue(this, found);
-        else if (field.FieldType.IsAssignableFrom(typeof(List<T>))) field.SetValue(this, found.ToList());
         else field.SetValue(this, ((IList<T>) Activator.CreateInstance(field.FieldType))._A(l => found.IEnumForEach(l.Add)));
     }
 
