@@ -98,7 +98,7 @@ public class ColorBumpManager : AdvancedMB {
         gameColors = colors.Zip(overrideNameColors, (c, nc) => ( c, nc ))
             .Select(x => new ColorBumpColor(new Material(baseMaterial) { color = x.c, }._A(m => {
                 m.color = x.c;
-                m.SetColor (EmissionColor, ((Color)x.c.ToHSV().V(f=>0.15f)));
+                m.SetColor (EmissionColor, x.c.ToHSV().V(f=>0.15f));
             }), x.c == default ? x.nc : x.c)._A(c => c.Score = 10)
             ).RandomOrder().Take(Mathf.Min(playerCount, playerSpawns.Length)).ToList();
 
@@ -107,10 +107,10 @@ public class ColorBumpManager : AdvancedMB {
         var firstColor = LocalPlayerData.Instance.color = gameColors.First();
 
         var logoPreviewMaterial = new Material(firstColor.material)._A(m => {
-            m.color = ((Color)m.color.ToHSV().V(v => v * 1.1f).S(s=>s*.88f));
+            m.color = m.color.ToHSV().V(v => v * 1.1f).S(s=>s*.88f);
         });
         preview.material = logoPreviewMaterial;
-        logoText.color = (Color)((Color)firstColor).ToHSV().S(s=>s*0.7f).V(v=>1);
+        logoText.color = ((Color)firstColor).ToHSV().S(s=>s*0.7f).V(v=>1);
         
         CustomAnalytics.sendCustomFTUEEvent("FTUE Menu Shown");
         if(IronSrcIntegration.instance)
@@ -328,7 +328,7 @@ public class ColorBumpManager : AdvancedMB {
             arenaColorCR = BuildDurationCR(.15f)
                 .AddOngoing(f => {
                     currentArenaColor = Color.Lerp(lastArenaColor, leader ?? lastArenaColor, f);
-                    arenaMaterial.color = ((Color)currentArenaColor.ToHSV().V(v => v * .95f).S(s => s * .65f));
+                    arenaMaterial.color = currentArenaColor.ToHSV().V(v => v * .95f).S(s => s * .65f);
 
                     currentFFColor = Color.Lerp(lastFFColor, leader, f);
                     forceFieldMaterial.color = currentFFColor;
@@ -345,7 +345,7 @@ public class ColorBumpManager : AdvancedMB {
             // and 10 fills 0.5.
             t.element.SetData("", t.color.Score, (t.color.Score / (float)allScore /
                                                   (Mathf.Clamp((float)minScore / maxScore, 0.5f, 1f))),
-                ((Color)t.color.nameColor.ToHSV().V(f => 1)));
+                t.color.nameColor.ToHSV().V(f => 1));
         });
     }
 
