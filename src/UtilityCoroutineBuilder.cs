@@ -346,19 +346,19 @@ public class UtilityCoroutineBuilder
             // The counter is read before it increments. With frames 4 it reports 0, 0.25, 0.5,
             // 0.75 and completes on the fourth tick, never reaching 1. With frames 0 it reports 0.
             float currentProgress = frameCounter++ / (float)Mathf.Max(frames, 1);
-            float modifierProgress = lerpModifier(currentProgress);
-            ongoing?.ForEach(x => x(modifierProgress));
+            float modifiedProgress = lerpModifier(currentProgress);
+            ongoing?.ForEach(x => x(modifiedProgress));
 
-            if (cancelConditions != null && cancelConditions.Any(x => x(modifierProgress)))
+            if (cancelConditions != null && cancelConditions.Any(x => x(modifiedProgress)))
             {
-                onCancel?.ForEach(x => x(modifierProgress));
+                onCancel?.ForEach(x => x(modifiedProgress));
                 yield break;
             }
 
             // With frames 0, the default, the first tick completes.
-            if (frameCounter >= frames || (endConditions != null && endConditions.Any(x => x(modifierProgress))))
+            if (frameCounter >= frames || (endConditions != null && endConditions.Any(x => x(modifiedProgress))))
             {
-                onComplete?.ForEach(x => x(modifierProgress));
+                onComplete?.ForEach(x => x(modifiedProgress));
                 yield break;
             }
 

@@ -202,10 +202,10 @@ public static class UtilityExtensions
         public static Func<float,float> NormalizedTimeToBounce(this float power) => f=> Mathf.Pow(2f * (0.5f - Mathf.Abs(f-0.5f)),power);
 		#endregion
       
-        public static float PowKeepSign(this float f, float f1)
+        public static float PowKeepSign(this float f, float power)
         {
 		    // Pow of a negative base with a fractional exponent is NaN, so raise the magnitude and
 		    // restore the sign: (-8, 1/3) gives -2.
-		    return Mathf.Sign(f)*Mathf.Pow(Mathf.Abs(f),f1);
+		    return Mathf.Sign(f)*Mathf.Pow(Mathf.Abs(f),power);
         }
     }
