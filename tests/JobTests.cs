@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job (J1-J15 in DESIGN.md), through the example's scenes.</summary>
+/// <summary>One test a job, through the example's scenes.</summary>
 public class JobTests : GameTest
 {
     [Fact]
-    public void J1_boot_sends_install_once_keeps_the_ads_and_loads_the_game()
+    public void Boot_sends_install_once_keeps_the_ads_and_loads_the_game()
     {
         Host.LoadScene(0);
         Host.RunUntil(() => ColorBumpManager.Instance, 1);
@@ -27,7 +27,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J2_the_menu_gives_the_first_colour_to_the_player_and_places_neutral_items()
+    public void The_menu_gives_the_first_colour_to_the_player_and_places_neutral_items()
     {
         var manager = Menu();
         Host.Frame();
@@ -45,7 +45,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J3_a_set_name_is_saved_and_shown_at_the_next_launch()
+    public void A_set_name_is_saved_and_shown_at_the_next_launch()
     {
         Menu();
         var customization = Host.Find<Customization>();
@@ -60,7 +60,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J4_starting_counts_down_in_real_time_and_spawns_one_ball_per_colour()
+    public void Starting_counts_down_in_real_time_and_spawns_one_ball_per_colour()
     {
         var manager = Menu();
         var matches = SessionTracker.matchCount;
@@ -84,7 +84,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J5_a_drag_turns_the_ball_and_a_held_charge_arms_the_boost()
+    public void A_drag_turns_the_ball_and_a_held_charge_arms_the_boost()
     {
         var manager = Match();
         var local = Players(manager)[0];
@@ -105,7 +105,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J6_balls_bump_apart_and_paint_items_into_their_score()
+    public void Balls_bump_apart_and_paint_items_into_their_score()
     {
         var manager = Match();
         var (local, other) = (Players(manager)[0], Players(manager)[1]);
@@ -134,7 +134,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J7_an_opponent_steers_to_the_nearest_item_and_paints_it()
+    public void An_opponent_steers_to_the_nearest_item_and_paints_it()
     {
         var manager = Match();
         var opponent = Players(manager)[1];
@@ -149,7 +149,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J8_a_bumped_ball_that_rolls_off_dies_once_and_the_bumper_scores_the_kill()
+    public void A_bumped_ball_that_rolls_off_dies_once_and_the_bumper_scores_the_kill()
     {
         var manager = Match();
         var (local, victim) = (Players(manager)[0], Players(manager)[1]);
@@ -190,7 +190,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J9_the_local_ball_falling_ends_the_round_with_the_end_screen()
+    public void The_local_ball_falling_ends_the_round_with_the_end_screen()
     {
         var manager = Match();
         var local = Players(manager)[0];
@@ -210,7 +210,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J10_continue_loads_a_fresh_game_and_counts_the_round()
+    public void Continue_loads_a_fresh_game_and_counts_the_round()
     {
         var manager = Match();
         Host.Find<EndScreen>().Continue();
@@ -225,7 +225,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J11_matchmaking_lists_every_player_then_runs_the_callback()
+    public void Matchmaking_lists_every_player_then_runs_the_callback()
     {
         var element = Host.Asset(() => new GameObject("Element")._A(e =>
         {
@@ -251,7 +251,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J12_swerve_moves_the_body_toward_the_drag_and_lets_go_of_its_gesture()
+    public void Swerve_moves_the_body_toward_the_drag_and_lets_go_of_its_gesture()
     {
         var ball = new GameObject("Ball");
         ball.AddComponent<Rigidbody>().useGravity = false;
@@ -272,7 +272,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_scene_helpers_set_materials_free_items_and_turn_labels()
+    public void Scene_helpers_set_materials_free_items_and_turn_labels()
     {
         Host.LoadScene(1);
         var arena = Host.Find<PhysmatPopulate>();
@@ -291,7 +291,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_a_value_survives_a_new_save_system_and_a_known_step_is_sent_once()
+    public void A_value_survives_a_new_save_system_and_a_known_step_is_sent_once()
     {
         new SaveSystem("settings").SetValue("volume", 7);
         CustomAnalytics.sendCustomFTUEEvent(CustomAnalytics.FTUE_INSTALL);
@@ -310,7 +310,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J15_a_copied_player_is_filled_in_and_real_time_steps_run_while_game_time_stands()
+    public void A_copied_player_is_filled_in_and_real_time_steps_run_while_game_time_stands()
     {
         Menu();
         var player = Object.Instantiate(Get<ColorPlayer>(ColorBumpManager.Instance, "playerPrefab"));
