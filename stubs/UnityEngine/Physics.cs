@@ -36,7 +36,7 @@ namespace UnityEngine
             this.contact = contact;
         }
         public Collider collider { get; }
-        public GameObject gameObject => collider.attachedRigidbody ? collider.attachedRigidbody.gameObject : collider.gameObject;
+        public GameObject gameObject => collider.Holder;
         public ContactPoint GetContact(int index) => contact;
     }
 
@@ -96,6 +96,8 @@ namespace UnityEngine
         public PhysicMaterial sharedMaterial;
         public bool enabled = true;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        /// <summary>The object that takes this collider's messages: its rigidbody's, else its own.</summary>
+        internal GameObject Holder => attachedRigidbody ? attachedRigidbody.gameObject : gameObject;
 
         internal virtual float Radius => 0.5f * MaxAxis(transform.lossyScale);
         internal virtual Vector3 Center => transform.position;
@@ -194,9 +196,8 @@ namespace UnityEngine
         static void Notify(Collider self, Collider other, ContactPoint contact)
         {
             if (!self || !other) return;
-            var host = self.attachedRigidbody ? self.attachedRigidbody.gameObject : self.gameObject;
             var collision = new Collision(other, contact);
-            foreach (var mb in host.components.OfType<MonoBehaviour>().ToList())
+            foreach (var mb in self.Holder.components.OfType<MonoBehaviour>().ToList())
                 if (mb.isActiveAndEnabled && mb.started) Engine.Send(mb, "OnCollisionEnter", collision);
         }
 
